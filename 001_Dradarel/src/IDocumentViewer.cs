@@ -1,0 +1,7 @@
+namespace Dradarel
+{
+    public interface IDocumentViewer
+    {
+        void ShowDocumentFile(string filepath, string mimeType);
+    }
+}

@@ -1,0 +1,8 @@
+namespace Dradarel.Models
+{
+    public class RecipientResult
+    {
+        public RecipientAddress RecipientAddress { get; set; }
+        public string RecipientType { get; set; }
+    }
+}

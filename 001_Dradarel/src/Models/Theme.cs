@@ -1,0 +1,8 @@
+namespace Dradarel.Models
+{
+    public enum Theme
+    {
+        Light = 1,
+        Dark = 2
+    }
+}
