@@ -388,10 +388,10 @@ namespace WebAPIShare
                     return response.Cookies["adAuthCookie"];
                 }
             }
-            catch (WebException ex)
+            catch (WebException ex) when (ex.Response != null)
             { 
-                // WebException is taken to mean the server rejected the sign-in. Any other failure
-                // is reported as a connection or URL problem.
+                // A WebException with a response means the server rejected the sign-in. Any other
+                // failure is reported as a connection or URL problem.
                 throw new Exception("Authentication failure. Please check your credentials and try again.");
             }
             catch (Exception)
@@ -455,9 +455,8 @@ namespace WebAPIShare
                     var newCookie = await RenewCookie();
                     if (newCookie != null)
                     {
-                        // This only changes the parameter, not the cookie field, so later calls
-                        // keep using the old session cookie.
-                        cookie = newCookie;
+                        // The field is updated too, so later calls use the renewed session.
+                        this.cookie = newCookie;
                         return await HttpGetAsync(url, newCookie);
                     }
                     return result;
@@ -557,7 +556,7 @@ namespace WebAPIShare
                     var newCookie = await RenewCookie();
                     if (newCookie != null)
                     {
-                        cookie = newCookie;
+                        this.cookie = newCookie;
                         return await HttpPostAsync(url, postContent, newCookie);
                     }
                     return result;

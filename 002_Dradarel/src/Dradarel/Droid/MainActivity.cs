@@ -25,8 +25,9 @@ namespace Dradarel.Droid
         {
             try
             {
-                // This runs before receiver is assigned further down, so on first create it
-                // registers a null receiver. The catch stops that from ending startup.
+                // The receiver is made before it is registered, so a changed restriction reaches it
+                // while the app runs.
+                receiver = new RestrictionsChangedBroadcastReceiver();
                 this.RegisterReceiver(receiver, new IntentFilter(Intent.ActionApplicationRestrictionsChanged));
                 RestrictionsManager restrictionManager = (RestrictionsManager)this.GetSystemService(Context.RestrictionsService);
                 Bundle restrictions = restrictionManager.ApplicationRestrictions;
@@ -62,8 +63,6 @@ namespace Dradarel.Droid
             SetTheme(Dradarel.Droid.Resource.Style.MyTheme);
 
             base.OnCreate(bundle);
-
-            receiver = new RestrictionsChangedBroadcastReceiver();
 
             AppState appstate = new AppState
             {

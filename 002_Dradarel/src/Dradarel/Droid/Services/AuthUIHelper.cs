@@ -6,9 +6,7 @@ using Xamarin.Auth;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using Android.App;
-using Android.Support.V4.Widget;
 using System.Timers;
-using System.Diagnostics;
 
 namespace Dradarel.Droid.Services
 {

@@ -6,6 +6,7 @@ using System.Runtime.CompilerServices;
 using Dradarel.Models;
 using Android.OS;
 
+[assembly: Xamarin.Forms.Dependency(typeof(Dradarel.Droid.Services.MobileEnvironment))]
 namespace Dradarel.Droid.Services
 {
     /// <summary>

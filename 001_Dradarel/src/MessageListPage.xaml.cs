@@ -1,0 +1,10 @@
+namespace Dradarel
+{
+    public partial class MessageListPage : BasePage
+    {
+        public MessageListPage()
+        {
+            InitializeComponent();
+        }
+    }
+}

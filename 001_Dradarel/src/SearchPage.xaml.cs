@@ -1,0 +1,10 @@
+namespace Dradarel
+{
+    public partial class SearchPage : BasePage
+    {
+        public SearchPage()
+        {
+            InitializeComponent();
+        }
+    }
+}
