@@ -73,38 +73,22 @@ namespace Dradarel.Tests
         [Fact]
         public void SsoSignsInThroughTheIdentityProvider()
         {
-            var server = StartServer("5092", "--saml");
-            try
-            {
-                SsoSignIn("bob", "bob-pass");
+            SsoSignIn("bob", "bob-pass");
 
-                Expect("== Search ==");
-                Assert.Equal("true", CrossSecureStorage.Current.GetValue("SSO_AUTHED"));
-                Assert.True(CrossSecureStorage.Current.HasKey("Auth_cookie"));
-            }
-            finally
-            {
-                server.StopAsync().Wait();
-            }
+            Expect("== Search ==");
+            Assert.Equal("true", CrossSecureStorage.Current.GetValue("SSO_AUTHED"));
+            Assert.True(CrossSecureStorage.Current.HasKey("Auth_cookie"));
         }
 
         [Fact]
         public void BackingOutOfSsoKeepsTheLoginScreen()
         {
-            var server = StartServer("5092", "--saml");
-            try
-            {
-                Connect("http://127.0.0.1:5092/web.ui");
-                Expect("Button \"Sign in\"");
-                Do("back");
+            Connect("http://127.0.0.1:" + SsoPort + "/web.ui");
+            Expect("Button \"Sign in\"");
+            Do("back");
 
-                Expect("== Login ==");
-                Expect("Entry \"Archive URL\"");
-            }
-            finally
-            {
-                server.StopAsync().Wait();
-            }
+            Expect("== Login ==");
+            Expect("Entry \"Archive URL\"");
         }
 
         [Fact]

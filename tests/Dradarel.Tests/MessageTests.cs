@@ -81,8 +81,7 @@ namespace Dradarel.Tests
         [Fact]
         public void AFailedDownloadSaysSo()
         {
-            var server = StartServer("5095");
-            SignIn(url: "http://127.0.0.1:5095/web.ui");
+            var server = SignInToOwnServer("5095");
             Open("plotter", "Plotter export");
             server.StopAsync().Wait();
             Tap("floorplan.xyz");
@@ -115,6 +114,18 @@ namespace Dradarel.Tests
             Expect("Retrieve Success!");
             Assert.Contains("for ann: ", server.ToString());
             Assert.Contains("\"Logo for the newsletter\"", server.ToString());
+        }
+
+        [Fact]
+        public void ARetrieveThatFailsSaysSo()
+        {
+            var server = SignInToOwnServer("5096");
+            Open("logo", "Logo for the newsletter");
+            server.StopAsync().Wait();
+            Tap("Button \"Receive\"");
+            Tap("Button \"Yes\"");
+
+            Expect("Retrieve Failed.!");
         }
 
         [Fact]

@@ -19,8 +19,9 @@ namespace Dradarel.Tests
     {
         protected const string Port = "5091";
         protected const string Url = "http://127.0.0.1:" + Port + "/web.ui";
+        protected const string SsoPort = "5092";
         static readonly string TempRoot = Path.GetTempPath();
-        static WebApplication archive;
+        static WebApplication archive, ssoArchive;
 
         // The phone points the temp folder at its own data folder, so tests keep theirs in the first one.
         protected readonly string Data = Directory.CreateDirectory(Path.Combine(TempRoot, "dradarel-test-" + Guid.NewGuid())).FullName;
@@ -32,6 +33,7 @@ namespace Dradarel.Tests
             if (archive == null)
             {
                 archive = StartServer(Port);
+                ssoArchive = StartServer(SsoPort, "--saml");
             }
         }
 
@@ -43,10 +45,25 @@ namespace Dradarel.Tests
         }
 
         /// <summary>A restart forgets every session, as the real server's does.</summary>
-        protected static void RestartServer()
+        protected static void RestartServer(bool sso = false)
         {
-            archive.StopAsync().Wait();
-            archive = StartServer(Port);
+            (sso ? ssoArchive : archive).StopAsync().Wait();
+            if (sso)
+            {
+                ssoArchive = StartServer(SsoPort, "--saml");
+            }
+            else
+            {
+                archive = StartServer(Port);
+            }
+        }
+
+        /// <summary>Signs in to a server of the test's own, which it can then stop.</summary>
+        protected WebApplication SignInToOwnServer(string port)
+        {
+            var server = StartServer(port);
+            SignIn(url: "http://127.0.0.1:" + port + "/web.ui");
+            return server;
         }
 
         protected string Launch(params string[] args)
@@ -103,10 +120,10 @@ namespace Dradarel.Tests
             return Tap("Button \"Login\"");
         }
 
-        /// <summary>Signs in on the identity provider's page of a server started with --saml on port 5092.</summary>
+        /// <summary>Signs in on the identity provider's page of the server started with --saml.</summary>
         protected string SsoSignIn(string user, string password)
         {
-            Connect("http://127.0.0.1:5092/web.ui");
+            Connect("http://127.0.0.1:" + SsoPort + "/web.ui");
             Type("Username", user);
             Type("Password", password);
             Tap("Button \"Sign in\"");

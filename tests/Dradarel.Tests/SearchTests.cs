@@ -55,9 +55,7 @@ namespace Dradarel.Tests
         [Fact]
         public void AFailedSearchSaysSo()
         {
-            var server = StartServer("5094");
-            SignIn(url: "http://127.0.0.1:5094/web.ui");
-            server.StopAsync().Wait();
+            SignInToOwnServer("5094").StopAsync().Wait();
 
             Search();
             Expect("Error running search, please try again.");
@@ -121,21 +119,12 @@ namespace Dradarel.Tests
         [Fact]
         public void AnExpiredSsoSessionLogsOut()
         {
-            var server = StartServer("5092", "--saml");
-            try
-            {
-                SsoSignIn("ann", "ann-pass");
-                server.StopAsync().Wait();
-                server = StartServer("5092", "--saml");
+            SsoSignIn("ann", "ann-pass");
+            RestartServer(sso: true);
 
-                Search();
-                Expect("== Login ==");
-                Assert.False(CrossSecureStorage.Current.HasKey("Auth_cookie"));
-            }
-            finally
-            {
-                server.StopAsync().Wait();
-            }
+            Search();
+            Expect("== Login ==");
+            Assert.False(CrossSecureStorage.Current.HasKey("Auth_cookie"));
         }
     }
 }
