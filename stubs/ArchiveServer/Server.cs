@@ -181,12 +181,13 @@ namespace ArchiveServer
             {
                 var u = Me(c);
                 var ids = (r.SourceMessageAids ?? new()).Select(a => a.StartsWith(Api + "/messages/") ? a[(Api.Length + 10)..] : "").ToList();
-                if (ids.Count == 0 || ids.Any(id => Find(c, id) == null))
+                var messages = ids.Select(id => Find(c, id)).ToList();
+                if (ids.Count == 0 || messages.Contains(null))
                 {
                     return Results.BadRequest();
                 }
                 var job = Interlocked.Increment(ref jobs);
-                Console.WriteLine($"Retrieve job {job} for {u.Username}: " + string.Join(", ", ids.Select(id => $"{id} \"{Find(c, id).Subject}\"")));
+                Console.WriteLine($"Retrieve job {job} for {u.Username}: " + string.Join(", ", ids.Zip(messages, (id, m) => $"{id} \"{m.Subject}\"")));
                 return Results.Ok(new { Aid = $"{Api}/emailjobs/{job}", r.SourceMessageAids });
             });
 

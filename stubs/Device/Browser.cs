@@ -75,10 +75,10 @@ namespace PhoneDevice
                 switch (item)
                 {
                     case HtmlPage.Link link:
-                        screen.Line(1, "Link " + link.Href, (verb, arg) => Act(verb, () => Load(new Uri(url, link.Href), null)));
+                        screen.Line(1, "Link " + link.Href, ScreenWriter.Tap(() => Load(new Uri(url, link.Href), null)));
                         break;
                     case HtmlPage.Field field when field.Type == "submit":
-                        screen.Line(1, "Button \"" + field.Label + "\"", (verb, arg) => Act(verb, () =>
+                        screen.Line(1, "Button \"" + field.Label + "\"", ScreenWriter.Tap(() =>
                         {
                             if (field.Form != null)
                             {
@@ -87,30 +87,17 @@ namespace PhoneDevice
                         }));
                         break;
                     case HtmlPage.Field field:
-                        screen.Line(1, "Entry \"" + field.Label + "\": " + (field.Type == "password" ? new string('*', field.Value.Length) : field.Value), (verb, arg) =>
+                        screen.Line(1, ScreenWriter.EntryText(field.Label, field.Value, field.Type == "password"), ScreenWriter.Input("type", s =>
                         {
-                            if (verb == "type")
-                            {
-                                field.Value = arg;
-                            }
-                            return verb == "type" || verb == "tap" ? null : "Use type on that field.";
-                        });
+                            field.Value = s;
+                            return null;
+                        }));
                         break;
                     default:
                         screen.Line(1, item.ToString());
                         break;
                 }
             }
-        }
-
-        static string Act(string verb, Action tap)
-        {
-            if (verb != "tap")
-            {
-                return "Only tap works on that view.";
-            }
-            tap();
-            return null;
         }
     }
 }

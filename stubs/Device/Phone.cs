@@ -65,7 +65,7 @@ namespace PhoneDevice
             var launcher = deps.EnumerateObject().Where(l => l.Value.GetProperty("type").GetString() == "project")
                 .SelectMany(l => Assembly.Load(l.Name.Split('/')[0]).GetTypes())
                 .First(t => t.GetCustomAttribute<Android.App.ActivityAttribute>()?.MainLauncher == true);
-            phone.OnMain(() =>
+            phone.looper.Send(() =>
             {
                 phone.activity = (Android.App.Activity)Activator.CreateInstance(launcher);
                 phone.activity.PerformLaunch();
@@ -95,7 +95,7 @@ namespace PhoneDevice
                 return "The app has closed.";
             }
             string text = null;
-            OnMain(() =>
+            looper.Send(() =>
             {
                 var screen = new ScreenWriter(tablet ? 30 : 40);
                 if (browser != null)
@@ -128,7 +128,7 @@ namespace PhoneDevice
             string error = null;
             // Numbers refer to the screen as it is now, printed or not.
             Screen();
-            OnMain(() => error = Execute(verb, arg, words.Length > 2 ? words[2] : ""));
+            looper.Send(() => error = Execute(verb, arg, words.Length > 2 ? words[2] : ""));
             return error == null ? Screen() : error + Environment.NewLine + Screen();
         }
 
@@ -216,25 +216,6 @@ namespace PhoneDevice
             browser = null;
             opened = null;
             activity.PerformResume();
-        }
-
-        void OnMain(Action action)
-        {
-            using var done = new ManualResetEventSlim();
-            looper.Post(() =>
-            {
-                try
-                {
-                    action();
-                }
-                finally
-                {
-                    done.Set();
-                }
-            });
-            while (!done.Wait(100) && looper.Crash == null)
-            {
-            }
         }
 
         void WaitIdle()

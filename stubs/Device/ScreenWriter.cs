@@ -77,7 +77,7 @@ namespace PhoneDevice
             return "#" + (color.A < 1 ? ((int)(color.A * 255)).ToString("X2") : "") + hex;
         }
 
-        static Func<string, string, string> Tap(Action tap)
+        internal static Func<string, string, string> Tap(Action tap)
         {
             return (verb, arg) =>
             {
@@ -90,7 +90,7 @@ namespace PhoneDevice
             };
         }
 
-        static Func<string, string, string> Input(string verb, Func<string, string> set)
+        internal static Func<string, string, string> Input(string verb, Func<string, string> set)
         {
             return (v, arg) => v == "tap" ? null : v != verb ? "Use " + verb + " on that view." : set(arg);
         }
@@ -131,7 +131,7 @@ namespace PhoneDevice
                     }));
                     break;
                 case Entry entry:
-                    Line(depth, "Entry \"" + entry.Placeholder + "\": " + (entry.IsPassword ? new string('*', entry.Text?.Length ?? 0) : entry.Text),
+                    Line(depth, EntryText(entry.Placeholder, entry.Text, entry.IsPassword),
                         Input("type", s => { entry.Text = s; return null; }));
                     break;
                 case Picker picker:
@@ -189,6 +189,11 @@ namespace PhoneDevice
                     }
                     break;
             }
+        }
+
+        internal static string EntryText(string label, string text, bool password)
+        {
+            return "Entry \"" + label + "\": " + (password ? new string('*', text?.Length ?? 0) : text);
         }
 
         static string LabelText(Label label)

@@ -1,8 +1,5 @@
 // Stand-in for Plugin.SecureStorage: the app's secret values, kept in a JSON file of their own in the app's data folder.
-using System;
 using System.Collections.Generic;
-using System.IO;
-using System.Text.Json;
 using Plugin.SecureStorage.Abstractions;
 
 namespace Plugin.SecureStorage.Abstractions
@@ -27,22 +24,11 @@ namespace Plugin.SecureStorage
     {
         public static string StoragePassword { get; set; }
 
-        static string FilePath()
-        {
-            var folder = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create);
-            return Path.Combine(folder, "SecureStorage.json");
-        }
+        const string FileName = "SecureStorage";
 
-        static Dictionary<string, string> Load()
-        {
-            var path = FilePath();
-            return File.Exists(path) ? JsonSerializer.Deserialize<Dictionary<string, string>>(File.ReadAllText(path)) : new Dictionary<string, string>();
-        }
+        static Dictionary<string, string> Load() => JsonValuesFile.Load(FileName);
 
-        static void Save(Dictionary<string, string> values)
-        {
-            File.WriteAllText(FilePath(), JsonSerializer.Serialize(values));
-        }
+        static void Save(Dictionary<string, string> values) => JsonValuesFile.Save(FileName, values);
 
         public bool HasKey(string key)
         {

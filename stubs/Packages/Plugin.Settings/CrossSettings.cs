@@ -1,8 +1,5 @@
 // Stand-in for Plugin.Settings (Xam.Plugins.Settings): string settings kept in a JSON file in the app's data folder.
-using System;
 using System.Collections.Generic;
-using System.IO;
-using System.Text.Json;
 using Plugin.Settings.Abstractions;
 
 namespace Plugin.Settings.Abstractions
@@ -24,17 +21,7 @@ namespace Plugin.Settings
 
     class SettingsImplementation : ISettings
     {
-        static string FilePath(string fileName)
-        {
-            var folder = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create);
-            return Path.Combine(folder, (fileName ?? "Settings") + ".json");
-        }
-
-        static Dictionary<string, string> Load(string fileName)
-        {
-            var path = FilePath(fileName);
-            return File.Exists(path) ? JsonSerializer.Deserialize<Dictionary<string, string>>(File.ReadAllText(path)) : new Dictionary<string, string>();
-        }
+        static Dictionary<string, string> Load(string fileName) => JsonValuesFile.Load(fileName ?? "Settings");
 
         public bool Contains(string key, string fileName = null)
         {
@@ -50,7 +37,7 @@ namespace Plugin.Settings
         {
             var values = Load(fileName);
             values[key] = value;
-            File.WriteAllText(FilePath(fileName), JsonSerializer.Serialize(values));
+            JsonValuesFile.Save(fileName ?? "Settings", values);
         }
     }
 }

@@ -43,6 +43,31 @@ namespace Android.OS
             }
         }
 
+        // Runs the action on the main thread and waits for it, unless the app stops on the way.
+        public void Send(Action action)
+        {
+            if (IsCurrentThread)
+            {
+                action();
+                return;
+            }
+            using var done = new ManualResetEventSlim();
+            Post(() =>
+            {
+                try
+                {
+                    action();
+                }
+                finally
+                {
+                    done.Set();
+                }
+            });
+            while (!done.Wait(100) && Crash == null)
+            {
+            }
+        }
+
         public void Quit()
         {
             queue.CompleteAdding();
@@ -87,24 +112,7 @@ namespace Android.OS
 
             public override void Send(SendOrPostCallback d, object state)
             {
-                if (looper.IsCurrentThread)
-                {
-                    d(state);
-                    return;
-                }
-                using var done = new ManualResetEventSlim();
-                looper.Post(() =>
-                {
-                    try
-                    {
-                        d(state);
-                    }
-                    finally
-                    {
-                        done.Set();
-                    }
-                });
-                done.Wait();
+                looper.Send(() => d(state));
             }
 
             public override SynchronizationContext CreateCopy() => this;
