@@ -221,10 +221,16 @@ namespace PhoneDevice
         void WaitIdle()
         {
             var until = DateTime.UtcNow.AddSeconds(30);
+            var queued = DateTime.UtcNow;
             while (DateTime.UtcNow < until && looper.Crash == null)
             {
                 Thread.Sleep(25);
-                var last = looper.LastActive > HttpWatch.LastDone ? looper.LastActive : HttpWatch.LastDone;
+                // A web request is handed to the thread pool before it starts, so queued work counts as activity.
+                if (ThreadPool.PendingWorkItemCount > 0)
+                {
+                    queued = DateTime.UtcNow;
+                }
+                var last = new[] { looper.LastActive, HttpWatch.LastDone, queued }.Max();
                 if (looper.IsIdle && HttpWatch.InFlight == 0 && DateTime.UtcNow - last >= Quiet)
                 {
                     return;

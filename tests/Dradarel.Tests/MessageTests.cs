@@ -91,6 +91,18 @@ namespace Dradarel.Tests
         }
 
         [Fact]
+        public void AnAttachmentNamedOutsideItsFolderIsNotSaved()
+        {
+            SignIn("bob", "bob-pass");
+            Open("forms", "Scanned forms");
+            Tap("../../forms.pdf");
+            Tap("../../forms.pdf |");
+
+            Expect("Download failed!");
+            Assert.Empty(Directory.GetFiles(Data, "forms.pdf", SearchOption.AllDirectories));
+        }
+
+        [Fact]
         public void RetrieveSendsTheMessageToTheInboxOnYes()
         {
             SignIn();

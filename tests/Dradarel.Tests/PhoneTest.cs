@@ -63,6 +63,7 @@ namespace Dradarel.Tests
         {
             var server = StartServer(port);
             SignIn(url: "http://127.0.0.1:" + port + "/web.ui");
+            Expect("== Search ==");
             return server;
         }
 

@@ -110,6 +110,7 @@ namespace Dradarel.Tests
         public void AnExpiredSessionIsRenewedWithTheStoredCredentials()
         {
             SignIn();
+            Expect("== Search ==");
             RestartServer();
 
             Search();
@@ -120,6 +121,7 @@ namespace Dradarel.Tests
         public void AnExpiredSsoSessionLogsOut()
         {
             SsoSignIn("ann", "ann-pass");
+            Expect("== Search ==");
             RestartServer(sso: true);
 
             Search();
