@@ -88,18 +88,24 @@ namespace PhoneDevice
                 }
                 else if (tag == "button" && close && button != null)
                 {
-                    button.Label = Regex.Replace(line.ToString(), @"\s+", " ").Trim();
-                    line.Clear();
+                    button.Label = TakeLine();
                     button = null;
                 }
             }
             Flush();
         }
 
-        void Flush()
+        // The text gathered since the last block, its white space collapsed as a browser shows it.
+        string TakeLine()
         {
             string text = Regex.Replace(line.ToString(), @"\s+", " ").Trim();
             line.Clear();
+            return text;
+        }
+
+        void Flush()
+        {
+            string text = TakeLine();
             if (text.Length > 0)
             {
                 Items.Add(text);

@@ -15,15 +15,41 @@ namespace Plugin
             return Path.Combine(folder, name + ".json");
         }
 
-        public static Dictionary<string, string> Load(string name)
+        static Dictionary<string, string> Load(string name)
         {
             var path = FilePath(name);
             return File.Exists(path) ? JsonSerializer.Deserialize<Dictionary<string, string>>(File.ReadAllText(path)) : new Dictionary<string, string>();
         }
 
-        public static void Save(string name, Dictionary<string, string> values)
+        static void Save(string name, Dictionary<string, string> values)
         {
             File.WriteAllText(FilePath(name), JsonSerializer.Serialize(values));
+        }
+
+        public static bool Contains(string name, string key)
+        {
+            return Load(name).ContainsKey(key);
+        }
+
+        public static string Get(string name, string key, string defaultValue)
+        {
+            return Load(name).TryGetValue(key, out var value) ? value : defaultValue;
+        }
+
+        public static void Set(string name, string key, string value)
+        {
+            var values = Load(name);
+            values[key] = value;
+            Save(name, values);
+        }
+
+        public static void Remove(string name, string key)
+        {
+            var values = Load(name);
+            if (values.Remove(key))
+            {
+                Save(name, values);
+            }
         }
     }
 }

@@ -1,5 +1,4 @@
 // Stand-in for Plugin.SecureStorage: the app's secret values, kept in a JSON file of their own in the app's data folder.
-using System.Collections.Generic;
 using Plugin.SecureStorage.Abstractions;
 
 namespace Plugin.SecureStorage.Abstractions
@@ -26,34 +25,24 @@ namespace Plugin.SecureStorage
 
         const string FileName = "SecureStorage";
 
-        static Dictionary<string, string> Load() => JsonValuesFile.Load(FileName);
-
-        static void Save(Dictionary<string, string> values) => JsonValuesFile.Save(FileName, values);
-
         public bool HasKey(string key)
         {
-            return Load().ContainsKey(key);
+            return JsonValuesFile.Contains(FileName, key);
         }
 
         public string GetValue(string key, string defaultValue = null)
         {
-            return Load().TryGetValue(key, out var value) ? value : defaultValue;
+            return JsonValuesFile.Get(FileName, key, defaultValue);
         }
 
         public void SetValue(string key, string value)
         {
-            var values = Load();
-            values[key] = value;
-            Save(values);
+            JsonValuesFile.Set(FileName, key, value);
         }
 
         public void DeleteKey(string key)
         {
-            var values = Load();
-            if (values.Remove(key))
-            {
-                Save(values);
-            }
+            JsonValuesFile.Remove(FileName, key);
         }
     }
 }

@@ -1,5 +1,4 @@
 // Stand-in for Plugin.Settings (Xam.Plugins.Settings): string settings kept in a JSON file in the app's data folder.
-using System.Collections.Generic;
 using Plugin.Settings.Abstractions;
 
 namespace Plugin.Settings.Abstractions
@@ -21,23 +20,19 @@ namespace Plugin.Settings
 
     class SettingsImplementation : ISettings
     {
-        static Dictionary<string, string> Load(string fileName) => JsonValuesFile.Load(fileName ?? "Settings");
-
         public bool Contains(string key, string fileName = null)
         {
-            return Load(fileName).ContainsKey(key);
+            return JsonValuesFile.Contains(fileName ?? "Settings", key);
         }
 
         public string GetValueOrDefault(string key, string defaultValue, string fileName = null)
         {
-            return Load(fileName).TryGetValue(key, out var value) ? value : defaultValue;
+            return JsonValuesFile.Get(fileName ?? "Settings", key, defaultValue);
         }
 
         public void AddOrUpdateValue(string key, string value, string fileName = null)
         {
-            var values = Load(fileName);
-            values[key] = value;
-            JsonValuesFile.Save(fileName ?? "Settings", values);
+            JsonValuesFile.Set(fileName ?? "Settings", key, value);
         }
     }
 }
