@@ -125,18 +125,22 @@ namespace Dradarel
             if (completionSource == null)
             {
                 completionSource = new TaskCompletionSource<bool>();
-                // This runs on a thread-pool thread, so HideAllPopup here touches the layout off
-                // the UI thread.
-                Task.Run(async () =>
+                // The timer runs on the UI thread, and removes this alert only if no later popup
+                // has replaced it.
+                Device.StartTimer(TimeSpan.FromSeconds(3), () =>
                 {
-                    await Task.Delay(3000);
                     completionSource.SetResult(true);
-                    HideAllPopup();
+                    if (mainGrid.Parent?.Parent == _popUpView)
+                    {
+                        HideAllPopup();
+                    }
+                    return false;
                 });
             }
 
-            // Only the latest popup is tracked in this field. A popup shown while another is up
-            // leaves the earlier view in the layout, and HideAllPopup cannot remove it.
+            // Only the latest popup is tracked in this field, so a popup still shown is removed
+            // first.
+            HideAllPopup();
             _popUpView = new ContentView
             {
                 Padding = new Thickness(0),
@@ -203,8 +207,7 @@ namespace Dradarel
 
         /// <summary>
         /// Nothing here waits on this overlay; the caller must call HideAllPopup to remove it. It
-        /// shares the _popUpView field with alerts, so a later alert replaces the reference to the
-        /// spinner.
+        /// shares the _popUpView field with alerts, so a later alert replaces the spinner.
         /// </summary>
         public void ShowLoading(string title = null, bool grayIndicator = false)
         {
@@ -223,6 +226,7 @@ namespace Dradarel
                 stackLayout.Children.Add(spinnerText);
             }
 
+            HideAllPopup();
             _popUpView = new ContentView
             {
                 Content = stackLayout,

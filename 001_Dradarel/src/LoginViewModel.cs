@@ -224,15 +224,14 @@ namespace Dradarel
                     if (shouldUseSso.IsSso)
                     {
                         LoginWithSaml = true;
-                        var samlAuth = new Saml20Authenticator(new System.Uri(shouldUseSso.SsoUrl), new Uri(ArchiveUrl + "login.aspx"));
+                        var samlAuth = new Saml20Authenticator(new System.Uri(shouldUseSso.SsoUrl), new Uri(ArchiveUrl + "/login.aspx"));
                         samlAuth.ShowErrors = false;
                         var authUIHelper = FreshIOC.Container.Resolve<IAuthUIHelper>();
                         await authUIHelper.ShowUI(CurrentPage, samlAuth);
                         if (string.IsNullOrWhiteSpace(samlAuth.SAMLResponse)) //user hit back button, or login failed
                         {
-                            // An empty response restarts the whole check and reopens the web
-                            // login. This repeats for as long as the user keeps backing out.
-                            await UseSSOIfRequired();
+                            // The login screen stays, and its Login button opens the web login
+                            // again.
                         }
                         else
                         {
@@ -369,8 +368,6 @@ namespace Dradarel
 
                             webApi.SetApiUrl(ArchiveUrl);
                             MobileAuthenticatedUser userCookie = await webApi.BasicLogin(ArchiveUrl, Username, Password);
-                            // A null user is not reported, so a rejected login leaves the user on
-                            // the page with no message.
                             page.HideAllPopup();
                             if (userCookie != null)
                             {
@@ -390,6 +387,11 @@ namespace Dradarel
                                 {
                                     await CoreMethods.PushPageModel<SearchViewModel>();
                                 }
+                            }
+                            else
+                            {
+                                // A null user is a rejected login, reported as the catch reports it.
+                                throw new Exception("Authentication failure. Please check your credentials and try again.");
                             }
                         }
                         catch (Exception ex)

@@ -48,10 +48,11 @@ namespace Dradarel
 
 		void WebView_Navigating(object sender, WebNavigatingEventArgs e)
 		{
-			// Any URL containing "http" is opened in the system browser; the web view's own
-			// navigation is not cancelled here.
+			// Any URL containing "http" is opened in the system browser instead, and the web view
+			// stays on the message.
 			if (e.Url != null && e.Url.Contains("http"))
 			{
+				e.Cancel = true;
 				Device.OpenUri(new Uri(e.Url));
 			}
 		}

@@ -566,9 +566,10 @@ namespace Dradarel
                 {
 
                     Sender = Detail.SenderAddress.DisplayName;
-                    if (Detail.ToRecipientAddresses.Count == 1)
+                    // A message sent only to Cc or Bcc has no To recipient, and shows none.
+                    if (Detail.ToRecipientAddresses.Count <= 1)
                     {
-                        Recipient = Detail.ToRecipientAddresses[0].DisplayName;
+                        Recipient = Detail.ToRecipientAddresses.FirstOrDefault()?.DisplayName;
                         ShowMoreRecipients = false;
                     }
                     else
@@ -742,10 +743,12 @@ namespace Dradarel
 
         /// <summary>
         /// Loads the message body into HtmlSource. Every failure path ends with an error text
-        /// instead of an exception.
+        /// instead of an exception. A body that comes back after another message has been
+        /// selected is not shown.
         /// </summary>
         async Task GetBody()
         {
+            var detail = Detail;
             if (Detail != null)
             {
                 try
@@ -760,6 +763,10 @@ namespace Dradarel
                         // through MessageBodyHelper. All other messages fetch the HTML from the
                         // body blob.
                         var response = await webApi.GetBody(isSpecialBody ? Detail.Aid + "/metadata" : Detail.BodyBlobAid);
+                        if (detail != Detail)
+                        {
+                            return;
+                        }
 
                         if (response.Cookie != null)
                         {
@@ -775,6 +782,10 @@ namespace Dradarel
                                     // IsSuccess is always true at this point, so the metadata is
                                     // what gets passed on.
                                     string body = await webApi.GetHtmlBodyWithImages(response.IsSuccess ? metaData : "An error has occurred when retrieving body.");
+                                    if (detail != Detail)
+                                    {
+                                        return;
+                                    }
                                     HtmlSource = body;
                                 }
                             }
@@ -789,42 +800,49 @@ namespace Dradarel
                         }
 
                         // Also reached after a logout, so the loading indicator is cleared on
-                        // every non-exception path.
+                        // every non-exception path, but for a message no longer shown.
                         LoadingBody = false;
                     }
                     else
                     {
                         HtmlSource = "This message has been disposed";
+                        // A body still loading for the message shown before leaves its spinner
+                        // on, so it is cleared here.
+                        LoadingBody = false;
                     }
                 }
                 catch
                 {
-                    HtmlSource = "An error has occurred when retrieving body.";
-                    LoadingBody = false;
+                    if (detail == Detail)
+                    {
+                        HtmlSource = "An error has occurred when retrieving body.";
+                        LoadingBody = false;
+                    }
                 }
             }
         }
 
         /// <summary>
         /// Replaces the BCC list and its total with the server's fuller list. Failures and
-        /// unsuccessful responses leave Detail unchanged.
+        /// unsuccessful responses leave Detail unchanged. The list goes to the message it was
+        /// fetched for, even if another message has been selected meanwhile.
         /// </summary>
         async Task LoadMoreBcc()
         {
-
+            var detail = Detail;
             try
             {
-                if (Detail != null && Detail.HasMoreBccRecipients)
+                if (detail != null && detail.HasMoreBccRecipients)
                 {
-                    var response = await webApi.GetMoreBccRecipients(Detail.Aid);
+                    var response = await webApi.GetMoreBccRecipients(detail.Aid);
 
                     if (response.Cookie != null)
                     {
                         if (response.IsSuccess)
                         {
                             var data = (JsonConvert.DeserializeObject<MoreRecipients<RecipientAddress>>(response.ResponseContent));
-                            Detail.BccRecipientAddresses = data.Results;
-                            Detail.TotalBccCount = data.TotalCount;
+                            detail.BccRecipientAddresses = data.Results;
+                            detail.TotalBccCount = data.TotalCount;
                         }
                     }
                     else

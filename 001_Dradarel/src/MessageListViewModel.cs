@@ -325,6 +325,8 @@ namespace Dradarel
 			catch
 			{
 				isSearching = false;
+				// The query goes back to the page still shown, so paging again starts from it.
+				lastQuery.PageIndex = CurrentPageIndex;
 
 				view.HideAllPopup();
 				await view.ShowError("Error running search, please try again.");

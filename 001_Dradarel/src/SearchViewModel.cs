@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Net;
 using FreshMvvm;
 using Newtonsoft.Json;
@@ -23,7 +24,8 @@ namespace Dradarel
         /// <summary>
         /// The literal 'Z' only labels the text as UTC. Every value is passed through
         /// ToUniversalTime first so that the label is true. For example, local midnight on 5 Mar at
-        /// UTC+2 is sent as 2024-03-04T22:00:00Z.
+        /// UTC+2 is sent as 2024-03-04T22:00:00Z. The invariant culture keeps the Gregorian year
+        /// whatever the phone's calendar.
         /// </summary>
         const string dateFormat = "yyyy'-'MM'-'dd'T'HH':'mm':'ss'Z'";
         String searchString;
@@ -258,55 +260,55 @@ namespace Dradarel
                         switch (SelectedDateType)
                         {
                             case "Between":
-                                startDate = SelectedBetweenStartDate.ToUniversalTime().ToString(dateFormat);
+                                startDate = SelectedBetweenStartDate.ToUniversalTime().ToString(dateFormat, CultureInfo.InvariantCulture);
                                 // One day is added so that the whole end day is included. A range
                                 // of 3 Mar to 5 Mar becomes local 3 Mar 00:00 to 6 Mar 00:00.
-                                endDate = SelectedBetweenEndDate.AddDays(1).ToUniversalTime().ToString(dateFormat);
+                                endDate = SelectedBetweenEndDate.AddDays(1).ToUniversalTime().ToString(dateFormat, CultureInfo.InvariantCulture);
                                 break;
                             case "On":
-                                startDate = SelectedSingleDate.ToUniversalTime().ToString(dateFormat);
+                                startDate = SelectedSingleDate.ToUniversalTime().ToString(dateFormat, CultureInfo.InvariantCulture);
                                 // This covers one whole local day, from midnight to the next
                                 // midnight.
-                                endDate = SelectedSingleDate.AddDays(1).ToUniversalTime().ToString(dateFormat);
+                                endDate = SelectedSingleDate.AddDays(1).ToUniversalTime().ToString(dateFormat, CultureInfo.InvariantCulture);
                                 break;
                             case "Before":
-                                endDate = SelectedSingleDate.ToUniversalTime().ToString(dateFormat);
+                                endDate = SelectedSingleDate.ToUniversalTime().ToString(dateFormat, CultureInfo.InvariantCulture);
                                 break;
                             case "After":
-                                startDate = SelectedSingleDate.ToUniversalTime().ToString(dateFormat);
+                                startDate = SelectedSingleDate.ToUniversalTime().ToString(dateFormat, CultureInfo.InvariantCulture);
                                 break;
                             case "This Week":
                                 // ts is the number of days since Sunday, so on a Wednesday ts is 3
                                 // and the range starts on the previous Sunday.
                                 var ts = (int)DateTime.Now.DayOfWeek - (int)DayOfWeek.Sunday;
-                                startDate = DateTime.Today.AddDays(-ts).ToUniversalTime().ToString(dateFormat);
+                                startDate = DateTime.Today.AddDays(-ts).ToUniversalTime().ToString(dateFormat, CultureInfo.InvariantCulture);
                                 // The preset ranges end at 23:59:59 local time today, converted to
                                 // UTC.
-                                endDate = DateTime.Today.AddHours(23).AddMinutes(59).AddSeconds(59).ToUniversalTime().ToString(dateFormat);
+                                endDate = DateTime.Today.AddHours(23).AddMinutes(59).AddSeconds(59).ToUniversalTime().ToString(dateFormat, CultureInfo.InvariantCulture);
                                 break;
                             case "This Month":
-                                startDate = new DateTime(DateTime.Today.Year, DateTime.Today.Month, 1).ToUniversalTime().ToString(dateFormat);
-                                endDate = DateTime.Today.AddHours(23).AddMinutes(59).AddSeconds(59).ToUniversalTime().ToString(dateFormat);
+                                startDate = new DateTime(DateTime.Today.Year, DateTime.Today.Month, 1).ToUniversalTime().ToString(dateFormat, CultureInfo.InvariantCulture);
+                                endDate = DateTime.Today.AddHours(23).AddMinutes(59).AddSeconds(59).ToUniversalTime().ToString(dateFormat, CultureInfo.InvariantCulture);
                                 break;
                             case "This Year":
-                                startDate = new DateTime(DateTime.Today.Year, 1, 1).ToUniversalTime().ToString(dateFormat);
-                                endDate = DateTime.Today.AddHours(23).AddMinutes(59).AddSeconds(59).ToUniversalTime().ToString(dateFormat);
+                                startDate = new DateTime(DateTime.Today.Year, 1, 1).ToUniversalTime().ToString(dateFormat, CultureInfo.InvariantCulture);
+                                endDate = DateTime.Today.AddHours(23).AddMinutes(59).AddSeconds(59).ToUniversalTime().ToString(dateFormat, CultureInfo.InvariantCulture);
                                 break;
                             case "Last 7 Days":
-                                startDate = DateTime.Today.AddDays(-7).ToUniversalTime().ToString(dateFormat);
-                                endDate = DateTime.Today.AddHours(23).AddMinutes(59).AddSeconds(59).ToUniversalTime().ToString(dateFormat);
+                                startDate = DateTime.Today.AddDays(-7).ToUniversalTime().ToString(dateFormat, CultureInfo.InvariantCulture);
+                                endDate = DateTime.Today.AddHours(23).AddMinutes(59).AddSeconds(59).ToUniversalTime().ToString(dateFormat, CultureInfo.InvariantCulture);
                                 break;
                             case "Last 30 Days":
-                                startDate = DateTime.Today.AddDays(-30).ToUniversalTime().ToString(dateFormat);
-                                endDate = DateTime.Today.AddHours(23).AddMinutes(59).AddSeconds(59).ToUniversalTime().ToString(dateFormat);
+                                startDate = DateTime.Today.AddDays(-30).ToUniversalTime().ToString(dateFormat, CultureInfo.InvariantCulture);
+                                endDate = DateTime.Today.AddHours(23).AddMinutes(59).AddSeconds(59).ToUniversalTime().ToString(dateFormat, CultureInfo.InvariantCulture);
                                 break;
                             case "Last 90 Days":
-                                startDate = DateTime.Today.AddDays(-90).ToUniversalTime().ToString(dateFormat);
-                                endDate = DateTime.Today.AddHours(23).AddMinutes(59).AddSeconds(59).ToUniversalTime().ToString(dateFormat);
+                                startDate = DateTime.Today.AddDays(-90).ToUniversalTime().ToString(dateFormat, CultureInfo.InvariantCulture);
+                                endDate = DateTime.Today.AddHours(23).AddMinutes(59).AddSeconds(59).ToUniversalTime().ToString(dateFormat, CultureInfo.InvariantCulture);
                                 break;
                             case "Last 12 Months":
-                                startDate = DateTime.Today.AddMonths(-12).ToUniversalTime().ToString(dateFormat);
-                                endDate = DateTime.Today.AddHours(23).AddMinutes(59).AddSeconds(59).ToUniversalTime().ToString(dateFormat);
+                                startDate = DateTime.Today.AddMonths(-12).ToUniversalTime().ToString(dateFormat, CultureInfo.InvariantCulture);
+                                endDate = DateTime.Today.AddHours(23).AddMinutes(59).AddSeconds(59).ToUniversalTime().ToString(dateFormat, CultureInfo.InvariantCulture);
                                 break;
                         }
                     }

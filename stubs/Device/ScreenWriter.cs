@@ -256,6 +256,11 @@ namespace PhoneDevice
                     {
                         var args = new WebNavigatingEventArgs(WebNavigationEvent.NewPage, web.Source, link.Href);
                         ((IWebViewController)web).SendNavigating(args);
+                        // A web view goes on to the link's page unless the app cancels.
+                        if (!args.Cancel)
+                        {
+                            web.Source = new UrlWebViewSource { Url = link.Href };
+                        }
                     }));
                 }
                 else

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using Xunit;
 
 namespace Dradarel.Tests
@@ -36,6 +37,16 @@ namespace Dradarel.Tests
             SignIn();
             Open(keywords, subject);
             Expect(shown);
+        }
+
+        [Fact]
+        public void AMessageWithNoToRecipientShowsTheRestOfItsHeader()
+        {
+            SignIn("bob", "bob-pass");
+            Open("minutes", "Minutes of the review");
+
+            Expect("Cc: Bob Baker & 1 More");
+            Expect("Minutes.pdf");
         }
 
         [Fact]
@@ -141,6 +152,33 @@ namespace Dradarel.Tests
         }
 
         [Fact]
+        public void WhatTheServerStillRefusesAfterSigningInAgainFails()
+        {
+            var server = StartServer("5098", (c, next) =>
+            {
+                if (c.Request.Path.Value.Contains("/messages/ann-3/") || c.Request.Path.Value.Contains("/emailjobs/"))
+                {
+                    c.Response.StatusCode = 403;
+                    return Task.CompletedTask;
+                }
+                return next(c);
+            });
+            SignIn(url: "http://127.0.0.1:5098/web.ui");
+            Open("logo", "Logo for the newsletter");
+            Expect("An error has occurred when retrieving body.");
+
+            Tap("logo.png");
+            Tap("logo.png |");
+            Expect("Download failed!");
+            Tap("Button \"OK\"");
+
+            Tap("Button \"Receive\"");
+            Tap("Button \"Yes\"");
+            Expect("Retrieve Failed.!");
+            server.StopAsync().Wait();
+        }
+
+        [Fact]
         public void BackReturnsToThePreviousScreen()
         {
             SignIn();
@@ -160,6 +198,8 @@ namespace Dradarel.Tests
             Tap("Link https://www.example.org/offsite");
 
             Expect("Browser: https://www.example.org/offsite");
+            Do("back");
+            Expect("The agenda and directions are on the");
         }
     }
 }

@@ -3,7 +3,9 @@ using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Threading;
+using System.Threading.Tasks;
 using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.Http;
 using PhoneDevice;
 using Xunit;
 
@@ -40,6 +42,15 @@ namespace Dradarel.Tests
         protected static WebApplication StartServer(string port, params string[] args)
         {
             var server = ArchiveServer.Server.Build(args.Concat(new[] { "--urls", "http://127.0.0.1:" + port }).ToArray());
+            server.StartAsync().Wait();
+            return server;
+        }
+
+        /// <summary>Starts a server of the test's own whose requests pass through the step first.</summary>
+        protected static WebApplication StartServer(string port, Func<HttpContext, RequestDelegate, Task> step)
+        {
+            var server = ArchiveServer.Server.Build(new[] { "--urls", "http://127.0.0.1:" + port });
+            server.Use(step);
             server.StartAsync().Wait();
             return server;
         }

@@ -1,5 +1,9 @@
 using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
 using Dradarel.Droid.Services;
+using Xamarin.Forms;
 using Xunit;
 
 namespace Dradarel.Tests
@@ -41,6 +45,52 @@ namespace Dradarel.Tests
             Tap("Button \"Back\"");
             Expect("Button \"Search\"");
             Assert.DoesNotContain("From: Carl Diaz", Shown);
+        }
+
+        [Fact]
+        public void ATabletShowsTheLastTappedMessageWhenAnEarlierOneAnswersLate()
+        {
+            var held = new SemaphoreSlim(0);
+            var server = StartServer("5099", async (c, next) =>
+            {
+                if (c.Request.Path.Value.EndsWith("/ann-8/bcc") || c.Request.Path.Value.EndsWith("/ann-1/body"))
+                {
+                    held.Release();
+                    await Task.Delay(1500);
+                }
+                await next(c);
+            });
+            Launch("--tablet");
+            Type("Archive URL", "http://127.0.0.1:5099/web.ui");
+            Tap("Button \"Connect\"");
+            Type("Username", "ann");
+            Type("Password", "ann-pass");
+            Tap("Button \"Login\"");
+            Search();
+            Expect("24 Results");
+
+            // Two rows tapped in quick succession, as a finger does, before the first has loaded.
+            void TapQuickly(string first, string then)
+            {
+                Device.BeginInvokeOnMainThread(() => TapRow(first));
+                Assert.True(held.Wait(5000));
+                Device.BeginInvokeOnMainThread(() => TapRow(then));
+                Shown = Phone.Screen();
+            }
+
+            TapQuickly("Board meeting notes", "Re: Quarterly budget review");
+            Expect("Thanks Carl, the budget looks fine.");
+            Assert.DoesNotContain("Bcc:", Shown);
+
+            TapQuickly("Quarterly budget review", "Holiday schedule");
+            Expect("The holiday schedule for next year is attached.");
+            server.StopAsync().Wait();
+        }
+
+        static void TapRow(string subject)
+        {
+            var list = (MessageListViewModel)((NavigationPage)((MasterDetailPage)Application.Current.MainPage).Master).CurrentPage.BindingContext;
+            list.MessageTappedCommand.Execute(list.ItemSource.First(row => row.Summary.Subject == subject));
         }
 
         [Fact]

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Text.RegularExpressions;
 using Plugin.SecureStorage;
 using Plugin.Settings;
@@ -29,6 +30,18 @@ namespace Dradarel.Tests
             Pick("Date", "Last 7 Days");
             int lastWeek = Results(Search());
             Assert.InRange(lastWeek, 1, all - 1);
+            Do("back");
+
+            // A phone whose calendar counts other years still sends the server its dates.
+            CultureInfo.DefaultThreadCurrentCulture = new CultureInfo("th-TH");
+            try
+            {
+                Assert.Equal(lastWeek, Results(Search()));
+            }
+            finally
+            {
+                CultureInfo.DefaultThreadCurrentCulture = null;
+            }
             Do("back");
 
             Pick("Date", "Before");
@@ -64,7 +77,7 @@ namespace Dradarel.Tests
         [Fact]
         public void PagesGoForwardAndBack()
         {
-            SignIn();
+            var server = SignInToOwnServer("5097");
             Search();
             Expect("Page 1 of 2");
             Assert.DoesNotContain("Button \"<\"", Shown);
@@ -77,6 +90,16 @@ namespace Dradarel.Tests
 
             Tap("Button \"<\"");
             Expect("Page 1 of 2");
+
+            // A page that fails to load leaves the list where it was.
+            server.StopAsync().Wait();
+            Tap("Button \">\"");
+            Expect("Error running search, please try again.");
+            Tap("Button \"OK\"");
+            server = StartServer("5097");
+            Tap("Button \">\"");
+            Expect("Page 2 of 2");
+            server.StopAsync().Wait();
         }
 
         [Fact]

@@ -69,9 +69,8 @@ namespace Dradarel.Helpers
                         finalBodyText.Append("<br />");
                         finalBodyText.Append(SpecialBodyTexts.SubjectText + ": " + WebUtility.HtmlEncode(undeliverableMessage.Subject)).Append("<br />");
                     }
-                    // DateTime is a value type, so this test is always true and Sent is always
-                    // written, as 01/01/0001 when absent.
-                    if (undeliverableMessage.SubmitTime != null)
+                    // DateTime is a value type, so an absent time is its default value.
+                    if (undeliverableMessage.SubmitTime != default)
                     {
                         finalBodyText.Append("<br />");
                         // ToLocalTime treats an unspecified-kind time as UTC.
@@ -102,15 +101,14 @@ namespace Dradarel.Helpers
                 }
             }
 
-            // Ends with an opening div tag, not a closing one.
-            finalBodyText.Append("<div>");
+            finalBodyText.Append("</div>");
             return finalBodyText.ToString();
         }
 
         private static string GetMeetingRequestBodySummary(string response, string headerText)
         {
             // Deserialised before the empty check; null text yields null and an output of only the
-            // trailing div.
+            // closing div.
             var meetingRequestResponse = JsonConvert.DeserializeObject<MeetingResponse>(response);
 
             StringBuilder finalBodyText = new StringBuilder();
@@ -130,7 +128,7 @@ namespace Dradarel.Helpers
                 }
             }
 
-            finalBodyText.Append("<div>");
+            finalBodyText.Append("</div>");
             return finalBodyText.ToString();
         }
     }

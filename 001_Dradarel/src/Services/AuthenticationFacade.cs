@@ -69,12 +69,14 @@ namespace Dradarel.Services
                 failCount = 1;
             }
 
-            // Without a popup host a failed login is silent and no logout happens, leaving the
-            // credentials in storage.
-            if(failCount == 1 && pagePopup != null)
+            // Without a popup host a failed login shows no message, but still logs out.
+            if(failCount == 1)
             {
-                pagePopup.HideAllPopup();
-                await pagePopup.ShowError("Session Timeout");
+                if (pagePopup != null)
+                {
+                    pagePopup.HideAllPopup();
+                    await pagePopup.ShowError("Session Timeout");
+                }
                 await Logout(pageModelCoreMethods);
             }
         }

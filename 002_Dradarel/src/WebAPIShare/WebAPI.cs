@@ -171,12 +171,17 @@ namespace WebAPIShare
             this.credential = credential;
         }
 
+        Task<PPResponse> IWebAPI.DownloadAttachment(AttachmentDescriptors attachment, string aid)
+        {
+            return DownloadAttachment(attachment, aid);
+        }
+
         /// <summary>
         /// Downloads an attachment into its cache directory unless it is already there, and returns
-        /// the local path in ResponseContent. On a 403 it renews the cookie once per failure and
-        /// calls itself again.
+        /// the local path in ResponseContent. On a 403 it renews the cookie and calls itself again,
+        /// once: a renewed session that is refused too gives a failed download.
         /// </summary>
-        public async Task<PPResponse> DownloadAttachment(AttachmentDescriptors attachment, string aid)
+        public async Task<PPResponse> DownloadAttachment(AttachmentDescriptors attachment, string aid, bool renewed = false)
         {
             PPResponse result = new PPResponse();
             try
@@ -223,7 +228,7 @@ namespace WebAPIShare
             catch (WebException ex)
             {
                 result.IsSuccess = false;
-                if (ex.Response is HttpWebResponse && ((HttpWebResponse)ex.Response).StatusCode == HttpStatusCode.Forbidden)
+                if (ex.Response is HttpWebResponse && ((HttpWebResponse)ex.Response).StatusCode == HttpStatusCode.Forbidden && !renewed)
                 {
                     result.Cookie = null;
                     result.Unauthorised = true;
@@ -231,9 +236,7 @@ namespace WebAPIShare
                     if (newCookie != null)
                     {
                         cookie = newCookie;
-                        // The recursion only continues while renewal returns a new cookie. If
-                        // every renewed cookie is refused again, it does not stop.
-                        return await DownloadAttachment(attachment, aid);
+                        return await DownloadAttachment(attachment, aid, true);
                     }
                     else
                     {
@@ -360,7 +363,7 @@ namespace WebAPIShare
             {
                 var httpWebRequest = (HttpWebRequest)WebRequest.Create(url);
                 httpWebRequest.ContentType = "application/json";
-                httpWebRequest.Headers["Accept-Encoding"] = "gzip,deflate,sdch";
+                httpWebRequest.Headers["Accept-Encoding"] = "gzip";
                 httpWebRequest.Method = "POST";
                 httpWebRequest.KeepAlive = true;
                 httpWebRequest.Headers["X-Requested-With"] = "XMLHttpRequest";
@@ -401,11 +404,11 @@ namespace WebAPIShare
         }
 
         /// <summary>
-        /// GETs a URL with an optional cookie. IsSuccess is true only on 200. A 201 sets content
-        /// "Created" but leaves IsSuccess false. A 403 renews the cookie and retries. Other
-        /// failures set content "Retry" for 503 and "Error" otherwise.
+        /// GETs a URL with an optional cookie. IsSuccess is true only on a 200 whose body is read. A
+        /// 201 sets content "Created" but leaves IsSuccess false. A 403 renews the cookie and
+        /// retries once. Other failures set content "Retry" for 503 and "Error" otherwise.
         /// </summary>
-        private async Task<PPResponse> HttpGetAsync(string url, Cookie cookie)
+        private async Task<PPResponse> HttpGetAsync(string url, Cookie cookie, bool renewed = false)
         {
             PPResponse result = new PPResponse();
             try
@@ -413,7 +416,7 @@ namespace WebAPIShare
                 bool isGzip = false;
                 var httpWebRequest = (HttpWebRequest)WebRequest.Create(url);
                 httpWebRequest.ContentType = "application/json";
-                httpWebRequest.Headers["Accept-Encoding"] = "gzip,deflate,sdch";
+                httpWebRequest.Headers["Accept-Encoding"] = "gzip";
                 httpWebRequest.Method = "GET";
                 httpWebRequest.KeepAlive = true;
 
@@ -438,7 +441,7 @@ namespace WebAPIShare
                                 isGzip = response.Headers["Content-Encoding"] == "gzip";
                                 var retStr = GetStringFromStream(responseStream, isGzip);
                                 result.ResponseContent = retStr;
-                                result.IsSuccess = true;
+                                result.IsSuccess = retStr != null;
                             }
                             break;
                     }
@@ -448,7 +451,7 @@ namespace WebAPIShare
             {
                 result.IsSuccess = false;
                 var statusCode = (ex.Response as HttpWebResponse)?.StatusCode;
-                if (statusCode == HttpStatusCode.Forbidden)
+                if (statusCode == HttpStatusCode.Forbidden && !renewed)
                 {
                     result.Cookie = null;
                     result.Unauthorised = true;
@@ -457,7 +460,7 @@ namespace WebAPIShare
                     {
                         // The field is updated too, so later calls use the renewed session.
                         this.cookie = newCookie;
-                        return await HttpGetAsync(url, newCookie);
+                        return await HttpGetAsync(url, newCookie, true);
                     }
                     return result;
                 }
@@ -497,11 +500,11 @@ namespace WebAPIShare
         }
 
         /// <summary>
-        /// POSTs JSON with the session cookie. IsSuccess is true on any non-error status. Unlike
-        /// GET, an error body is kept in ResponseContent, and connection-level failures set
-        /// IsConnectFailure.
+        /// POSTs JSON with the session cookie. IsSuccess is true on any non-error status whose body
+        /// is read. A 403 renews the cookie and retries once. Unlike GET, an error body is kept in
+        /// ResponseContent, and connection-level failures set IsConnectFailure.
         /// </summary>
-        private async Task<PPResponse> HttpPostAsync(string url, string postContent, Cookie cookie)
+        private async Task<PPResponse> HttpPostAsync(string url, string postContent, Cookie cookie, bool renewed = false)
         {
             PPResponse result = new PPResponse();
             try
@@ -509,7 +512,7 @@ namespace WebAPIShare
                 result.Cookie = cookie;
                 var httpWebRequest = (HttpWebRequest)WebRequest.Create(url);
                 httpWebRequest.ContentType = "application/json";
-                httpWebRequest.Headers["Accept-Encoding"] = "gzip,deflate,sdch";
+                httpWebRequest.Headers["Accept-Encoding"] = "gzip";
                 httpWebRequest.Method = "POST";
                 httpWebRequest.KeepAlive = true;
                 httpWebRequest.Headers["X-Requested-With"] = "XMLHttpRequest";
@@ -541,7 +544,7 @@ namespace WebAPIShare
                         var isGzip = response.Headers["Content-Encoding"] == "gzip";
                         var retStr = GetStringFromStream(responseStream, isGzip);
                         result.ResponseContent = retStr;
-                        result.IsSuccess = true;
+                        result.IsSuccess = retStr != null;
                     }
                 }
             }
@@ -549,7 +552,7 @@ namespace WebAPIShare
             {
                 result.IsSuccess = false;
                 var statusCode = (ex.Response as HttpWebResponse)?.StatusCode;
-                if (statusCode == HttpStatusCode.Forbidden)
+                if (statusCode == HttpStatusCode.Forbidden && !renewed)
                 {
                     result.Cookie = null;
                     result.Unauthorised = true;
@@ -557,7 +560,7 @@ namespace WebAPIShare
                     if (newCookie != null)
                     {
                         this.cookie = newCookie;
-                        return await HttpPostAsync(url, postContent, newCookie);
+                        return await HttpPostAsync(url, postContent, newCookie, true);
                     }
                     return result;
                 }
