@@ -117,16 +117,16 @@ namespace Dradarel.Tests
 
         protected string Pick(string field, string item) => Do("pick " + N("Picker \"" + field + "\"") + " " + item);
 
-        protected string Connect(string url = Url)
+        protected string Connect(string url = Url, bool tablet = false)
         {
-            Launch();
+            Launch(tablet ? new[] { "--tablet" } : new string[0]);
             Type("Archive URL", url);
             return Tap("Button \"Connect\"");
         }
 
-        protected string SignIn(string user = "ann", string password = "ann-pass", string url = Url)
+        protected string SignIn(string user = "ann", string password = "ann-pass", string url = Url, bool tablet = false)
         {
-            Connect(url);
+            Connect(url, tablet);
             Type("Username", user);
             Type("Password", password);
             return Tap("Button \"Login\"");

@@ -28,12 +28,7 @@ namespace Dradarel.Tests
         [Fact]
         public void ATabletShowsSearchAndMessageSideBySide()
         {
-            Launch("--tablet");
-            Type("Archive URL", Url);
-            Tap("Button \"Connect\"");
-            Type("Username", "ann");
-            Type("Password", "ann-pass");
-            Tap("Button \"Login\"");
+            SignIn(tablet: true);
             Expect("== Search ==");
             Expect("== Message ==");
 
@@ -60,12 +55,7 @@ namespace Dradarel.Tests
                 }
                 await next(c);
             });
-            Launch("--tablet");
-            Type("Archive URL", "http://127.0.0.1:5099/web.ui");
-            Tap("Button \"Connect\"");
-            Type("Username", "ann");
-            Type("Password", "ann-pass");
-            Tap("Button \"Login\"");
+            SignIn(url: "http://127.0.0.1:5099/web.ui", tablet: true);
             Search();
             Expect("24 Results");
 
